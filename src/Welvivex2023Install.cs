@@ -1465,7 +1465,7 @@ namespace LanleFen
             {
 
                 System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage();
-                System.Net.Mail.SmtpClient SmtpServer = new System.Net.Mail.SmtpClient("mail.company.example");
+                System.Net.Mail.SmtpClient SmtpServer = new System.Net.Mail.SmtpClient();
                 SmtpServer.Port = 587; //587
                 SmtpServer.Credentials = new System.Net.NetworkCredential("itdept@company.example", "SMTP_PASSWORD_PLACEHOLDER");
                 // Port 587 with EnableSsl switches the connection to TLS through STARTTLS.
