@@ -765,16 +765,11 @@ namespace LanleFen
         /// front-end is always copied to the local GUI folder. Returns true only if the destination
         /// exists after the copy.
         /// </summary>
-        private bool copyorderDBGUI(string dletter)
+        private bool copyorderDBGUI(string driveletter)
         {
             logText(GetCaller() + " - Start");
 
-            string driveletter = "";
             bool status = false;
-            if (dletter != "")
-            {
-                driveletter = dletter;
-            }
 
             try
             {
