@@ -1392,28 +1392,24 @@ namespace LanleFen
         /// </summary>
         private void copyshortcut()
         {
-            string orderDB2020shortcutpath;
+            string orderDBShortcutZipPath = orderupdatePath + @"Shortcut\OrderDBShortcut.zip";
             string orderDBShortcutExtractPathMain = orderupdatePath + @"Shortcut\Shortcut";
-            string orderDB2020shortcutdir;
-
-            orderDB2020shortcutdir = orderDB2023GUIPath;
-            orderDB2020shortcutpath = orderupdatePath + @"Shortcut\OrderDBShortcut.zip";
 
             logText(GetCaller() + " - Start");
 
 
             try
             {
-                logText("------ Shortcut checking for " + orderDB2020shortcutpath);
+                logText("------ Shortcut checking for " + orderDBShortcutZipPath);
 
-                if (File.Exists(orderDB2020shortcutpath))
+                if (File.Exists(orderDBShortcutZipPath))
                 {
                     logText("------ Extracting Shortcut using Inbuilt");
                     // ExtractToDirectory throws if a file it would write already exists, so any
                     // earlier extraction is removed first.
                     if (Directory.Exists(orderDBShortcutExtractPathMain))
                         Directory.Delete(orderDBShortcutExtractPathMain, true);
-                    ZipFile.ExtractToDirectory(orderDB2020shortcutpath, orderDBShortcutExtractPathMain);
+                    ZipFile.ExtractToDirectory(orderDBShortcutZipPath, orderDBShortcutExtractPathMain);
                 }
 
 
@@ -1423,11 +1419,11 @@ namespace LanleFen
                 if (Directory.Exists(orderDBShortcutExtractPathMain))
                 {
                     // Has no effect when the folder already exists.
-                    Directory.CreateDirectory(orderDB2020shortcutdir);
+                    Directory.CreateDirectory(orderDB2023GUIPath);
 
                     if (File.Exists(orderDBShortcutExtractPathMain + @"\Welvivex2023.lnk"))
                     {
-                        File.Copy(orderDBShortcutExtractPathMain + @"\Welvivex2023.lnk", orderDB2020shortcutdir + @"\Welvivex2023.lnk", true);
+                        File.Copy(orderDBShortcutExtractPathMain + @"\Welvivex2023.lnk", orderDB2023GUIPath + @"\Welvivex2023.lnk", true);
                         File.Copy(orderDBShortcutExtractPathMain + @"\Welvivex2023.lnk", Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + @"\Welvivex2023.lnk", true);
                     }
 
