@@ -455,11 +455,11 @@ namespace LanleFen
                     clientid = dataSet.Tables["tblCompanyInfoTable"].Rows[0]["Clientid"].ToString();
                     clientname = dataSet.Tables["tblCompanyInfoTable"].Rows[0]["Name"].ToString();
 
-                    foreach (var chead in dataSet.Tables["tblCompanyInfoTable"].Rows[0].ItemArray)
+                    foreach (var value in dataSet.Tables["tblCompanyInfoTable"].Rows[0].ItemArray)
                     {
                         // Joins every column of the row with a trailing comma; values 446 and "x"
                         // give "446,x,".
-                        clientinfo += chead + ",";
+                        clientinfo += value + ",";
                     }
 
                     logText("------ Company - " + clientinfo);
@@ -966,20 +966,20 @@ namespace LanleFen
         {
             logText(GetCaller() + " - Start");
 
-            string[] arr = new string[10];
+            string[] filesToCheck = new string[10];
 
 
-            arr[0] = orderDB2023Path + @"GUI\Welvivex2023.mde";
+            filesToCheck[0] = orderDB2023Path + @"GUI\Welvivex2023.mde";
 
-            arr[1] = orderDB2023Path + @"Database\JobInfo.mdb";
-            arr[2] = orderDB2023Path + @"Database\Company.mdb";
-            arr[3] = orderDB2023Path + @"Database\DatabaseW\Pricing.mde";
-            arr[4] = orderDB2023Path + @"Database\DatabaseW\ColourFinishStyles.mde";
+            filesToCheck[1] = orderDB2023Path + @"Database\JobInfo.mdb";
+            filesToCheck[2] = orderDB2023Path + @"Database\Company.mdb";
+            filesToCheck[3] = orderDB2023Path + @"Database\DatabaseW\Pricing.mde";
+            filesToCheck[4] = orderDB2023Path + @"Database\DatabaseW\ColourFinishStyles.mde";
 
 
             // Only five of the ten slots are filled; the null entries are skipped by the check
             // below.
-            foreach (var item in arr)
+            foreach (var item in filesToCheck)
             {
                 if (!string.IsNullOrEmpty(item))
                 {
