@@ -1,6 +1,11 @@
 // Stand-in for the Jet 4.0 OLE DB provider, which exists only on Windows. Compiled into the
 // installer off Windows in place of System.Data's OleDb types (see the csproj), with only the
 // members the installer calls. It reads the .mdb file through Debian's mdbtools.
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Text;
+using System.Text.RegularExpressions;
+
 namespace System.Data.OleDb
 {
     public class OleDbConnection
@@ -55,8 +60,8 @@ namespace System.Data.OleDb
         /// </summary>
         public int Fill(DataSet dataSet, string srcTable)
         {
-            var match = Text.RegularExpressions.Regex.Match(selectCommand.CommandText,
-                @"^\s*SELECT\s+\*\s+FROM\s+\[?(\w+)\]?\s*;?\s*$", Text.RegularExpressions.RegexOptions.IgnoreCase);
+            var match = Regex.Match(selectCommand.CommandText,
+                @"^\s*SELECT\s+\*\s+FROM\s+\[?(\w+)\]?\s*;?\s*$", RegexOptions.IgnoreCase);
             if (!match.Success)
                 throw new NotSupportedException("Only SELECT * FROM <table> is supported: " + selectCommand.CommandText);
             if (selectCommand.Connection.DataSource == null)
@@ -83,11 +88,11 @@ namespace System.Data.OleDb
         /// Splits mdb-export's output into records of fields: fields are separated by commas,
         /// records by line breaks, and a field in double quotes may hold both, with "" for a quote.
         /// </summary>
-        private static Collections.Generic.List<Collections.Generic.List<object>> ParseCsv(string text)
+        private static List<List<object>> ParseCsv(string text)
         {
-            var records = new Collections.Generic.List<Collections.Generic.List<object>>();
-            var record = new Collections.Generic.List<object>();
-            var field = new Text.StringBuilder();
+            var records = new List<List<object>>();
+            var record = new List<object>();
+            var field = new StringBuilder();
             bool quoted = false, inQuotes = false;
             if (!text.EndsWith("\n"))
                 text += "\n";
@@ -112,7 +117,7 @@ namespace System.Data.OleDb
                     if (ch == '\n')
                     {
                         records.Add(record);
-                        record = new Collections.Generic.List<object>();
+                        record = new List<object>();
                     }
                 }
                 else
@@ -129,16 +134,16 @@ namespace System.Data.OleDb
         /// <summary>Runs an mdbtools command and returns its output; throws with its error text when it fails.</summary>
         internal static string Run(string tool, params string[] args)
         {
-            var info = new Diagnostics.ProcessStartInfo(tool)
+            var info = new ProcessStartInfo(tool)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
-                StandardOutputEncoding = Text.Encoding.UTF8
+                StandardOutputEncoding = Encoding.UTF8
             };
             foreach (var arg in args)
                 info.Arguments += "\"" + arg.Replace("\"", "\\\"") + "\" ";
-            using (var process = Diagnostics.Process.Start(info))
+            using (var process = Process.Start(info))
             {
                 var error = process.StandardError.ReadToEndAsync();
                 var output = process.StandardOutput.ReadToEnd();
