@@ -53,8 +53,15 @@ finish() {
 ok() { eval "$1" || errors+="    $1"$'\n'; }
 has() { [[ $log == *"$1"* ]]; }
 same() { [ "$(cat "$d/$1")" = "$2" ]; }
-# Presses OK on the dialog titled $1.
-press_ok() { w=$(window "$1"); [ -n "$w" ] && xdotool windowfocus --sync "$w" key Return; }
+# Presses OK on the dialog titled $1, again while it stays open: a key sent as it maps is lost.
+press_ok() {
+    w=$(window "$1"); [ -n "$w" ] || return 1
+    for _ in $(seq 50); do
+        xdotool windowfocus --sync "$w" key Return 2>/dev/null; sleep 0.2
+        xdotool search --onlyvisible --name "^$1\$" >/dev/null || return 0
+    done
+    return 1
+}
 mail_ok() {
     /usr/bin/python3 - "$d" "$1" <<'PY'
 import email, glob, sys
